@@ -1,5 +1,4 @@
 using EmbeddedUI.Models;
-using EmbeddedUI.Models.Burn;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -18,6 +17,6 @@ namespace EmbeddedUI.Services
         FeatureModel GroupBy(FeatureListGrouping key);
         Task<FeatureModel> GetFeatureOverviewAsync(bool isBaseComponentsIncluded = true);
         bool IsAllFeaturesUninstalled();
-        void SaveFeatureList(FeatureModel feature, TextWriter writer);
+        void SaveFeatureList(FeatureModel feature, TextWriter? writer = null);
     }
 }

@@ -19,7 +19,7 @@ namespace EmbeddedUI.Services
         /// Call this before navigating, because it sets the mode and passive flag that decide the
         /// route flow.
         /// </summary>
-        void Configure(InstallationMode installationMode, bool isPassive = false, bool isModify = false);
+        void Configure(InstallationMode installationMode, bool isPassive = false, bool isDowngrade = false);
 
         void Close();
     }
