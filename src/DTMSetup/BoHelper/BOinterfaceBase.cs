@@ -49,7 +49,7 @@ namespace DTMSetup.BoHelper.BOinterface
         public string CreateFeatureXML()
         {
             using var writer = new StringWriter();
-            using (var xmlWriter = XmlWriter.Create(writer, new XmlWriterSettings { Indent = true }))
+            using (var xmlWriter = XmlWriter.Create(writer, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true }))
             {
                 Serializer.Serialize(xmlWriter, boFeatures, new XmlSerializerNamespaces(new[] { XmlQualifiedName.Empty }));
             }
