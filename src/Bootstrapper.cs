@@ -2,11 +2,13 @@ using EmbeddedUI.Models;
 using EmbeddedUI.Services;
 using EmbeddedUI.Services.SystemValidation;
 using EmbeddedUI.ViewModels;
+using EmbeddedUI.Views;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
+using System.Windows;
 
 namespace EmbeddedUI
 {
@@ -76,6 +78,31 @@ namespace EmbeddedUI
                 InstallationMode.Uninstall or InstallationMode.Repair or InstallationMode.Layout or InstallationMode.UpdateReplace => ProgressViewModel.Route,
                 _ => LanguageSelectionViewModel.Route,
             });
+        }
+
+        /// <summary>
+        /// Shows the wizard's window on the composed services until it closes, and sends an
+        /// unhandled exception of the window to the error page. Call it on an STA thread.
+        /// </summary>
+        public static void Run(SetupApplicationInfo applicationInfo, IInstaller installer, SetInstallerProperty setInstallerProperty, string featureListPath)
+        {
+            using var serviceProvider = new ServiceCollection()
+                .AddEmbeddedUI(applicationInfo, installer, setInstallerProperty, featureListPath)
+                .AddSingleton<IDialogService, DialogService>()
+                .AddSingleton<IFolderBrowserDialogService, FolderBrowserDialogService>()
+                .AddSingleton<ICancelDialogBox, CancelDialogBox>()
+                .BuildServiceProvider();
+            var navigationService = serviceProvider.GetRequiredService<NavigationService>();
+            var window = new MainWindow { DataContext = navigationService, Title = applicationInfo.ProductName };
+            navigationService.CloseRequested += (sender, e) => window.Close();
+            var application = new Application();
+            application.DispatcherUnhandledException += (sender, e) =>
+            {
+                e.Handled = true;
+                navigationService.NavigateToErrorPage(e.Exception.Message);
+            };
+            window.Loaded += async (sender, e) => await StartAsync(serviceProvider);
+            application.Run(window);
         }
     }
 }
