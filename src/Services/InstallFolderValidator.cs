@@ -29,10 +29,9 @@ namespace EmbeddedUI.Services
             {
                 return new ValidationResult(false, "The path is empty or malformed.");
             }
-            bool isUnc = folderPath.StartsWith(@"\\") || folderPath.StartsWith("//");
-            if (isUnc && !NetworkAllowed)
+            if (folderPath.StartsWith(@"\\") || folderPath.StartsWith("//"))
             {
-                return new ValidationResult(false, "Network locations are not allowed.");
+                return NetworkAllowed ? new ValidationResult(true) : new ValidationResult(false, "Network locations are not allowed.");
             }
             if (!Path.IsPathFullyQualified(folderPath))
             {

@@ -18,7 +18,7 @@ namespace EmbeddedUI.Tests
             return string.Join(" ", features.Select(f => f.IsGroup ? $"{f.ProductName}[{Describe(f.Children)}]" : $"{f.ProductName}:{f.InstallAction}"));
         }
 
-        private static Feature Find(FeatureCollection features, string name)
+        internal static Feature Find(FeatureCollection features, string name)
         {
             return features.Select(f => f.ProductName == name ? f : Find(f.Children, name)).FirstOrDefault(f => f != null);
         }

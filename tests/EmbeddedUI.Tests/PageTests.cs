@@ -15,11 +15,6 @@ namespace EmbeddedUI.Tests
 {
     public class PageTests
     {
-        private static Feature Find(FeatureCollection features, string name)
-        {
-            return features.Select(f => f.ProductName == name ? f : Find(f.Children, name)).FirstOrDefault(f => f != null);
-        }
-
         private static async Task<SelectProductPageViewModel> OpenSelection(Wizard wizard)
         {
             await wizard.Navigation.NavigateTo(SelectProductPageViewModel.Route);
@@ -153,15 +148,15 @@ namespace EmbeddedUI.Tests
             var page = await OpenSelection(wizard);
             Assert.Equal(new[] { "HART", "PROFIBUS" }, page.FeatureModel.FeatureList.Select(f => f.ProductName));
             Assert.Equal("Skip", page.FeatureModel.ContextMenuEntries[(int)InstallType.eSkip].Text);
-            Find(page.FeatureModel.FeatureList, "Delta").InstallAction = InstallType.eSkip;
+            BOinterfaceTests.Find(page.FeatureModel.FeatureList, "Delta").InstallAction = InstallType.eSkip;
 
             page.GroupByCommand.Execute(FeatureListGrouping.Measuring);
             Assert.Equal(new[] { "Flow", "Pressure" }, page.FeatureModel.FeatureList.Select(f => f.ProductName));
-            Assert.Equal(InstallType.eSkip, Find(page.FeatureModel.FeatureList, "Delta").InstallAction);
+            Assert.Equal(InstallType.eSkip, BOinterfaceTests.Find(page.FeatureModel.FeatureList, "Delta").InstallAction);
             page.GroupByCommand.Execute(FeatureListGrouping.State);
             Assert.Equal(2, page.FeatureGrouping);
-            Assert.Equal(InstallType.eSkip, Find(page.FeatureModel.FeatureList, "Delta").InstallAction);
-            Assert.Equal(InstallType.eInstall, Find(page.FeatureModel.FeatureList, "Gamma").InstallAction);
+            Assert.Equal(InstallType.eSkip, BOinterfaceTests.Find(page.FeatureModel.FeatureList, "Delta").InstallAction);
+            Assert.Equal(InstallType.eInstall, BOinterfaceTests.Find(page.FeatureModel.FeatureList, "Gamma").InstallAction);
 
             await page.FeatureSelectionNextButtonCommand.ExecuteAsync(null);
 

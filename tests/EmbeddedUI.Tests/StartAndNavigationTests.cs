@@ -66,7 +66,7 @@ namespace EmbeddedUI.Tests
             Assert.False(validator.ValidatePath("").IsValid);
             Assert.False(validator.ValidatePath(Path.GetTempPath() + "bad\0name").IsValid);
             Assert.Equal("Network locations are not allowed.", validator.ValidatePath(@"\\server\share\drivers").FailureMessage);
-            Assert.True(new InstallFolderValidator(networkAllowed: true, readonlyAllowed: true).ValidatePath("//server/share").IsValid);
+            Assert.True(new InstallFolderValidator(networkAllowed: true).ValidatePath(@"\\server\share").IsValid);
         }
     }
 }
