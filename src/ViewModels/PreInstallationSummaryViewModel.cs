@@ -185,7 +185,7 @@ public class PreInstallationSummaryViewModel : ObservableObject
                 _logger.LogDebug("Changing process to 'Uninstall'...");
                 // An empty selection turns the install into a full uninstall. Declining keeps the
                 // user on this page.
-                _navigationService.Configure(InstallationMode.Uninstall, isPassive: false, isDowngrade: true);
+                _navigationService.Configure(InstallationMode.Uninstall, isPassive: false, isDowngrade: false);
             }
             else
             {

@@ -1,10 +1,12 @@
 using DTMSetup.Ui.Data;
 using EmbeddedUI.Models;
+using EmbeddedUI.Services;
 using EmbeddedUI.Services.SystemValidation;
 using EmbeddedUI.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Localization;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -208,12 +210,41 @@ namespace EmbeddedUI.Tests
             Assert.Same(page, wizard.Navigation.CurrentViewModel);
         }
 
+        private sealed class ConfigureRecorder : INavigationService
+        {
+            private readonly NavigationService _navigation;
+
+            public ConfigureRecorder(NavigationService navigation) => _navigation = navigation;
+
+            public List<bool> Downgrades { get; } = new List<bool>();
+
+            public string CurrentSource => _navigation.CurrentSource;
+
+            public bool IsPassive => _navigation.IsPassive;
+
+            public Task NavigateTo(string route) => _navigation.NavigateTo(route);
+
+            public Task NavigateBack() => _navigation.NavigateBack();
+
+            public Task NavigateToErrorPage(string errorMessage) => _navigation.NavigateToErrorPage(errorMessage);
+
+            public void Configure(InstallationMode installationMode, bool isPassive = false, bool isDowngrade = false)
+            {
+                Downgrades.Add(isDowngrade);
+                _navigation.Configure(installationMode, isPassive, isDowngrade);
+            }
+
+            public void Close() => _navigation.Close();
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public async Task EmptySelectionAsksToUninstall(bool answer)
         {
-            using var wizard = new Wizard();
+            ConfigureRecorder recorder = null;
+            using var wizard = new Wizard(configure: services => services.AddSingleton<INavigationService>(provider =>
+                recorder = new ConfigureRecorder(provider.GetRequiredService<NavigationService>())));
             var page = await OpenSummary(wizard, InstallType.eUninstall);
             wizard.Answer = answer;
 
@@ -222,6 +253,7 @@ namespace EmbeddedUI.Tests
             Assert.Equal(wizard.Text("ProductOverviewPage_UninstallQuestion"), Assert.Single(wizard.Messages));
             Assert.Equal(wizard.Text("Button_Uninstall"), page.NextButtonText.Value);
             Assert.Equal(answer ? InstallationMode.Uninstall : InstallationMode.Install, wizard.Info.InstallationMode);
+            Assert.Equal(answer ? new[] { false } : new bool[0], recorder.Downgrades);
             Assert.Equal(answer ? ProgressViewModel.Route : PreInstallationSummaryViewModel.Route, wizard.Navigation.CurrentSource);
         }
 
