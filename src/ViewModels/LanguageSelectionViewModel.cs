@@ -87,7 +87,7 @@ namespace EmbeddedUI.ViewModels
             if (_appInfo.InstallationMode == InstallationMode.Help)
             {
                 _localizationService.CommitCulture();
-                await _navigationService.NavigateTo("page:help");
+                await _navigationService.NavigateTo(HelpPageViewModel.Route);
             }
             else
             {

@@ -90,14 +90,14 @@ public class MaintenanceViewModel
     /// </summary>
     private async Task Modify() { await PerformSetupAction(InstallationMode.Modify, SystemValidationPageViewModel.Route); }
 
-    private async Task Repair() { await PerformSetupAction(InstallationMode.Repair, "page:Progress"); }
+    private async Task Repair() { await PerformSetupAction(InstallationMode.Repair, ProgressViewModel.Route); }
 
     private async Task Uninstall()
     {
         // Declining the confirmation leaves the mode as Undefined and stays on this page.
         if (_dialogService.YesNoMessageBox(UninstallConfirmationDialogTitle, UninstallConfirmationDialogMessage))
         {
-            await PerformSetupAction(InstallationMode.Uninstall, "page:Progress");
+            await PerformSetupAction(InstallationMode.Uninstall, ProgressViewModel.Route);
         }
     }
 

@@ -196,7 +196,7 @@ public class PreInstallationSummaryViewModel : ObservableObject
         // Released only once the user is committed, since every return above keeps the page open.
         await _featureProvider.ReleaseDriversAsync();
 
-        await _navigationService.NavigateTo("page:Progress");
+        await _navigationService.NavigateTo(ProgressViewModel.Route);
     }
 
     private async Task PreviousAsync() { await _navigationService.NavigateBack(); }

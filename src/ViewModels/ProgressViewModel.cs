@@ -199,12 +199,12 @@ namespace EmbeddedUI.ViewModels
             if (installer.ExitCode == 0 || installer.IsCanceled)
             {
                 _logger.LogDebug( "Showing exit dialog...");
-                await _navigationService.NavigateTo("page:exit");
+                await _navigationService.NavigateTo(ExitViewModel.Route);
             }
             else
             {
                 _logger.LogDebug( "Showing error dialog...");
-                await _navigationService.NavigateTo("page:fatalerror");
+                await _navigationService.NavigateTo(FatalErrorViewModel.Route);
             }
         }
 

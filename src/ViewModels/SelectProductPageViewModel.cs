@@ -143,7 +143,7 @@ namespace EmbeddedUI.ViewModels
             _featureProvider.SaveFeatureList(FeatureModel);
             IsLoading = false;
             await _navigationService.NavigateTo(
-                "page:summary");
+                PreInstallationSummaryViewModel.Route);
         }
 
         private async Task PreviousAsync()
@@ -173,7 +173,7 @@ namespace EmbeddedUI.ViewModels
 
                     IsLoading = false;
                     await _navigationService.NavigateTo(
-                        "page:summary");
+                        PreInstallationSummaryViewModel.Route);
 
                     await _navigationService.NavigateTo(ProgressViewModel.Route);
                     return;
