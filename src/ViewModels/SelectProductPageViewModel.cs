@@ -27,7 +27,7 @@ namespace EmbeddedUI.ViewModels
         /// Holds the int value of a FeatureListGrouping, which lets it bind to the combobox
         /// selection.
         /// </summary>
-        private int _featureGrouping = 1;
+        private int _featureGrouping = (int)FeatureListGrouping.Protocol;
 
         public SelectProductPageViewModel(
             SetupApplicationInfo setupApplicationInfo,
@@ -57,7 +57,7 @@ namespace EmbeddedUI.ViewModels
             };
 
             // Runs before the field is assigned, so this assignment raises no change notification.
-            FeatureGrouping = 1;
+            FeatureGrouping = (int)FeatureListGrouping.Protocol;
 
             ButtonCancelText = stringLocalizer.GetString( "Button_Cancel");
             ButtonPreviousText = stringLocalizer.GetString( "Button_Previous");
