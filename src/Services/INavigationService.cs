@@ -1,5 +1,4 @@
 using EmbeddedUI.Models;
-using System.Diagnostics.Eventing.Reader;
 using System.Threading.Tasks;
 
 namespace EmbeddedUI.Services

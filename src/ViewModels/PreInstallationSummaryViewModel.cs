@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using FeatureModel = EmbeddedUI.Models.FeatureModel;
 using DriveInfo = EmbeddedUI.Models.DriveInfo;
 
 namespace EmbeddedUI.ViewModels;

@@ -1,4 +1,3 @@
-using EmbeddedUI.Services.SystemValidation;
 using Microsoft.Extensions.Localization;
 using System.Threading.Tasks;
 

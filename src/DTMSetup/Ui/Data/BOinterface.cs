@@ -729,8 +729,8 @@ namespace DTMSetup.Ui.Data
         /// <returns>The install/skip type.</returns>
         public static InstallType GetUserInstallType(FeatureListFeature feature)
         {
-            var installed = DTMSetup.BoHelper.BOinterface.BOinterfaceBase.GetInstalledFeatureItem(feature);
-            var available = DTMSetup.BoHelper.BOinterface.BOinterfaceBase.GetAvailableFeatureItem(feature);
+            var installed = GetInstalledFeatureItem(feature);
+            var available = GetAvailableFeatureItem(feature);
 
             // A feature with no installed item counts as selected only when its available package
             // is asked to become local.
@@ -768,8 +768,8 @@ namespace DTMSetup.Ui.Data
             var rc = false;
 
             // get features from BO
-            var installed = DTMSetup.BoHelper.BOinterface.BOinterfaceBase.GetInstalledFeatureItem(feature);
-            var available = DTMSetup.BoHelper.BOinterface.BOinterfaceBase.GetAvailableFeatureItem(feature);
+            var installed = GetInstalledFeatureItem(feature);
+            var available = GetAvailableFeatureItem(feature);
             if (installed != null)
             {
                 // A feature whose installed item is being removed still counts as installed when
