@@ -51,11 +51,10 @@ namespace EmbeddedUI.ViewModels
 
             LoadCommand = new AsyncRelayCommand(OnViewLoaded);
 
-            var stringLocalizer = stringLocalizerFactory.Create(string.Empty, string.Empty);
-            _stringLocalizer = stringLocalizer;
-            ButtonCancelText = stringLocalizer.GetString( "Button_Cancel");
-            TotalText = stringLocalizer.GetString( "ProgressPage_OverallProgress");
-            PhaseName = stringLocalizer.GetString( "ProgressPage_Applying");
+            _stringLocalizer = stringLocalizerFactory.Create(string.Empty, string.Empty);
+            ButtonCancelText = _stringLocalizer.GetString( "Button_Cancel");
+            TotalText = _stringLocalizer.GetString( "ProgressPage_OverallProgress");
+            PhaseName = _stringLocalizer.GetString( "ProgressPage_Applying");
 
             // Cancel is disabled in passive mode, where there is no user to confirm the cancel
             // dialog.
