@@ -255,10 +255,10 @@ public class PreInstallationSummaryViewModel : ObservableObject
 
         if (drive != null && drive.RequiredSize > drive.FreeDiskSpace)
         {
-            var textBoxTitle = _stringLocalizer.GetString("Error_MsgBoxTitle", string.Empty);
+            var messageBoxTitle = _stringLocalizer.GetString("Error_MsgBoxTitle", string.Empty);
             LocalizedString messageBoxText = _stringLocalizer.GetString("ErrorMessage_InvalidPath_NotEnoughDiskSpace",
                 drive.DriveName, FormatData(drive.RequiredSize), FormatData(drive.FreeDiskSpace));
-            _dialogService.OkMessageBox(textBoxTitle, messageBoxText);
+            _dialogService.OkMessageBox(messageBoxTitle, messageBoxText);
             return false;
         }
 
